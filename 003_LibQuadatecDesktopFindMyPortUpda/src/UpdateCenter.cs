@@ -1,0 +1,66 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+
+namespace Lib.Quadatec.Desktop.FindMyPort.Updater
+{
+    public class UpdateCenter
+    {
+        public event UpdateCheckEventHandler UpdateCheckedSuccessfull; //When The Check Finnished Without Problem
+
+        public event UpdateCheckEventHandler UpdateCheckedFailed; //When The Check Fails Uintentionlly
+
+        public string CurrentVersion { get; set; }
+
+        public string NewRelease { get; private set; }
+
+        public string JsonApplicationName { get; }
+
+        public delegate void UpdateCheckEventHandler(UpdateCenter sender, UpdateCheckedEventArgs args);
+
+        public string AppLink { get; private set; }
+
+        public UpdateCenter(string jsonApplicationName)
+        {
+            JsonApplicationName = jsonApplicationName;
+        }
+
+        public async void CheckUpdate(bool auto, Action customFinishAction = null)
+        {
+            using (HttpClient client = new HttpClient())
+            {
+                try
+                {
+                    var jsonValue = await client.GetAsync("http://repository.example/versions.json");
+
+                    var itemContent = await jsonValue.Content.ReadAsStringAsync();
+
+                    JObject myobj = JObject.Parse(itemContent);
+
+                    NewRelease = myobj.SelectToken(JsonApplicationName + ".version").ToString();
+
+                    AppLink = myobj.SelectToken(JsonApplicationName + ".link").ToString();
+
+                    OnUpdateCheckedSuccessfull(CurrentVersion != NewRelease, customFinishAction);
+                }
+                catch (Exception ex)
+                {
+                    if (!auto) OnUpdateCheckFailed(ex.Message);
+                }
+            }
+        }
+
+        private void OnUpdateCheckFailed(string error)
+        {
+            UpdateCheckedFailed?.Invoke(this, new UpdateCheckedEventArgs() { Error = error, NewRelease = false });
+        }
+
+        private void OnUpdateCheckedSuccessfull(bool newRelease, Action customAction = null)
+        {
+            UpdateCheckedSuccessfull?.Invoke(this, new UpdateCheckedEventArgs() { NewRelease = newRelease, StartUpdatePermisiion = customAction == null });
+
+            if (customAction != null) customAction();
+        }
+    }
+}
