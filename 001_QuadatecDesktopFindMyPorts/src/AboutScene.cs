@@ -45,13 +45,13 @@ namespace Quadatec.Desktop.FindMyPorts
             picDwnldWnds.Enabled = true;
             if (e.Error != null)
             {
-                MessageBox.Show(e.Error.Message, "Errordownloading the application", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(e.Error.Message, "Error downloading the application", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
             }
             MessageBox.Show("Application downloaded successfully", "Done", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             if (!string.IsNullOrEmpty(lblNuReles.Text))
             {
-                MessageBox.Show("Application will colse now to start updating", "Update", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show("Application will close now to start updating", "Update", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 Process.Start(appPath);
                 Environment.Exit(0);
             }
