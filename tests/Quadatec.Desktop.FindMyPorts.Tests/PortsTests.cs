@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Lib.Quadatec.Desktop.FindMyPort;
+using Xunit;
+
+namespace Quadatec.Desktop.FindMyPorts.Tests
+{
+    public class PortsTests
+    {
+        [Fact]
+        public void FilterMatchesBracketsWildcardsAndQuotesLiterally()
+        {
+            var reporter = new PortsReporter();
+            reporter.Data.Rows.Add("80", "TCP", "0.0.0.0:80", "0.0.0.0:0", "LISTENING", "a[b]*%'c");
+            reporter.Data.Rows.Add("81", "TCP", "0.0.0.0:81", "0.0.0.0:0", "LISTENING", "ab");
+
+            reporter.FilterData("[b]*%'");
+
+            Assert.Equal("a[b]*%'c", Assert.Single(reporter.Data.DefaultView.Cast<System.Data.DataRowView>())["App/Service"]);
+        }
+
+        [Fact]
+        public async Task RefreshListsAnOpenListenerWithItsPortAndProcessName()
+        {
+            Stubs.Start();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            var reporter = new PortsReporter { TasksPIDMap = await new TaskListExtractor().GetCurrentTasksAsync() };
+            var errors = new List<string>();
+            var refreshed = new ManualResetEventSlim();
+            reporter.PortReportingErrorOccured += (s, e) => errors.Add(e.Error);
+            reporter.PortsDataRefreshed += (s, e) => refreshed.Set();
+
+            reporter.RefreshPorts();
+
+            Assert.True(refreshed.Wait(TimeSpan.FromSeconds(20)));
+            listener.Stop();
+            Assert.Empty(errors);
+            var row = Assert.Single(reporter.Data.Select("[Port Num] = '" + port + "' AND State = 'LISTENING'"));
+            Assert.Equal("TCP", row["Porto"]);
+            Assert.Equal("127.0.0.1:" + port, row["Address (Local)"]);
+            Assert.Equal(File.ReadAllText("/proc/self/comm").Trim(), row["App/Service"]);
+        }
+
+        [Fact]
+        public async Task ErrorsAreRaisedAndTheRefreshStillFollowsWhenTasklistAndNetstatCannotRun()
+        {
+            var path = Environment.GetEnvironmentVariable("PATH");
+            var extractor = new TaskListExtractor();
+            var events = new List<string>();
+            var refreshed = new ManualResetEventSlim();
+            extractor.TaskListExtractorErrorOccured += (s, e) => events.Add("tasklist: " + e.Error);
+            Environment.SetEnvironmentVariable("PATH", Path.GetTempPath());
+            try
+            {
+                var reporter = new PortsReporter { TasksPIDMap = await extractor.GetCurrentTasksAsync() };
+                reporter.PortReportingErrorOccured += (s, e) => events.Add("netstat: " + e.Error);
+                reporter.PortsDataRefreshed += (s, e) => { events.Add("refreshed"); refreshed.Set(); };
+
+                reporter.RefreshPorts();
+
+                Assert.True(refreshed.Wait(TimeSpan.FromSeconds(20)));
+                Assert.Empty(reporter.TasksPIDMap);
+                Assert.Collection(events,
+                    e => Assert.StartsWith("tasklist: ", e),
+                    e => Assert.StartsWith("netstat: ", e),
+                    e => Assert.Equal("refreshed", e));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+// The tests share PATH, the web proxy and the display: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Quadatec.Desktop.FindMyPorts.Tests
+{
+    /// <summary>
+    /// The stand-ins of stubs/ first on PATH, as the start command puts them, and its update server
+    /// on a free port of 127.0.0.1 for the whole run.
+    /// </summary>
+    public static class Stubs
+    {
+        private static string folder;
+        private static int serverPort;
+
+        /// <summary>Puts stubs/ on PATH and starts the update server, once; returns the folder.</summary>
+        public static string Start()
+        {
+            if (folder != null) return folder;
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "stubs"))) dir = Path.GetDirectoryName(dir);
+            folder = Path.Combine(dir, "stubs");
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + Environment.GetEnvironmentVariable("PATH"));
+            serverPort = FreePort();
+            var server = Process.Start("python3", "\"" + Path.Combine(folder, "update-server") + "\" " + serverPort);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+            for (var i = 0; i < 100 && !Answers(serverPort); i++) Thread.Sleep(100);
+            return folder;
+        }
+
+        /// <summary>Points web requests at the update server, or at a port where nothing answers.</summary>
+        public static void Proxy(bool answering)
+        {
+            Start();
+            // Mono's HttpClient reads http_proxy for each new client; WebClient keeps the default proxy it read once.
+            var proxy = "http://127.0.0.1:" + (answering ? serverPort : FreePort());
+            Environment.SetEnvironmentVariable("http_proxy", proxy);
+            WebRequest.DefaultWebProxy = new WebProxy(proxy);
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static bool Answers(int port)
+        {
+            try
+            {
+                using (new TcpClient("127.0.0.1", port)) return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+    }
+}
