@@ -19,6 +19,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
     {
         private static string folder;
         private static int serverPort;
+        private static Process server;
 
         /// <summary>Puts stubs/ on PATH and starts the update server, once; returns the folder.</summary>
         public static string Start()
@@ -29,8 +30,12 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             folder = Path.Combine(dir, "stubs");
             Environment.SetEnvironmentVariable("PATH", folder + ":" + Environment.GetEnvironmentVariable("PATH"));
             serverPort = FreePort();
-            var server = Process.Start("python3", "\"" + Path.Combine(folder, "update-server") + "\" " + serverPort);
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+            // The server stops when this process goes, however it ends: its input pipe closes then.
+            server = Process.Start(new ProcessStartInfo("sh", "-c \"python3 \\\"$0\\\" $1 & read x; kill $!\" \"" + Path.Combine(folder, "update-server") + "\" " + serverPort)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true
+            });
             for (var i = 0; i < 100 && !Answers(serverPort); i++) Thread.Sleep(100);
             return folder;
         }
