@@ -57,7 +57,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             var events = new List<string>();
             var refreshed = new ManualResetEventSlim();
             extractor.TaskListExtractorErrorOccured += (s, e) => events.Add("tasklist: " + e.Error);
-            Environment.SetEnvironmentVariable("PATH", Path.GetTempPath());
+            Environment.SetEnvironmentVariable("PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName);
             try
             {
                 var reporter = new PortsReporter { TasksPIDMap = await extractor.GetCurrentTasksAsync() };

@@ -31,6 +31,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             Environment.SetEnvironmentVariable("PATH", folder + ":" + Environment.GetEnvironmentVariable("PATH"));
             serverPort = FreePort();
             // The server stops when this process goes, however it ends: its input pipe closes then.
+            // The field holds the pipe open until that time.
             server = Process.Start(new ProcessStartInfo("sh", "-c \"python3 \\\"$0\\\" $1 & read x; kill $!\" \"" + Path.Combine(folder, "update-server") + "\" " + serverPort)
             {
                 UseShellExecute = false,
