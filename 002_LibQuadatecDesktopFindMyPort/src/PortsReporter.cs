@@ -75,7 +75,7 @@ namespace Lib.Quadatec.Desktop.FindMyPort
                             parts[1],
                             parts[2],
                             parts.Length == 5 ? parts[3] : "",
-                            TasksPIDMap[parts[parts.Length - 1].Trim()]);
+                            TasksPIDMap != null && TasksPIDMap.TryGetValue(parts[parts.Length - 1].Trim(), out var task) ? task : "");
                     }
                 }
                 catch (Exception ex)

@@ -25,14 +25,16 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             Assert.Equal("a[b]*%'c", Assert.Single(reporter.Data.DefaultView.Cast<System.Data.DataRowView>())["App/Service"]);
         }
 
-        [Fact]
-        public async Task RefreshListsAnOpenListenerWithItsPortAndProcessName()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)] // its process is not in the map, as one started after the task list was taken
+        public async Task RefreshListsAnOpenListenerWithItsPortAndProcessName(bool mapped)
         {
             Stubs.Start();
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
-            var reporter = new PortsReporter { TasksPIDMap = await new TaskListExtractor().GetCurrentTasksAsync() };
+            var reporter = new PortsReporter { TasksPIDMap = mapped ? await new TaskListExtractor().GetCurrentTasksAsync() : new Dictionary<string, string>() };
             var errors = new List<string>();
             var refreshed = new ManualResetEventSlim();
             reporter.PortReportingErrorOccured += (s, e) => errors.Add(e.Error);
@@ -46,7 +48,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             var row = Assert.Single(reporter.Data.Select("[Port Num] = '" + port + "' AND State = 'LISTENING'"));
             Assert.Equal("TCP", row["Porto"]);
             Assert.Equal("127.0.0.1:" + port, row["Address (Local)"]);
-            Assert.Equal(File.ReadAllText("/proc/self/comm").Trim(), row["App/Service"]);
+            Assert.Equal(mapped ? File.ReadAllText("/proc/self/comm").Trim() : "", row["App/Service"]);
         }
 
         [Fact]
