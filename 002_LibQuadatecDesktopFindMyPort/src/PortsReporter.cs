@@ -60,22 +60,27 @@ namespace Lib.Quadatec.Desktop.FindMyPort
 
                     var lines = output.Split('\n');
 
-                    // Rows are cleared and refilled from a worker thread, so a bound view sees
-                    // them change off the UI thread.
-                    Data.Rows.Clear();
-
-                    // Starts at 3 to skip netstat's heading and column-title lines after the trim.
-                    for (var i = 3; i < lines.Length; i++)
+                    // Rows are cleared and refilled from a worker thread, under a lock on Data that
+                    // FilterData takes too, so one refresh or filter at a time touches the table. A
+                    // view bound to a control sees the rows change off the UI thread, so its owner
+                    // unbinds it until PortsDataRefreshed.
+                    lock (Data)
                     {
-                        var parts = lines[i].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-                        var port = parts[1].Split(':');
-                        Data.Rows.Add(
-                            port[port.Length - 1],
-                            parts[0],
-                            parts[1],
-                            parts[2],
-                            parts.Length == 5 ? parts[3] : "",
-                            TasksPIDMap != null && TasksPIDMap.TryGetValue(parts[parts.Length - 1].Trim(), out var task) ? task : "");
+                        Data.Rows.Clear();
+
+                        // Starts at 3 to skip netstat's heading and column-title lines after the trim.
+                        for (var i = 3; i < lines.Length; i++)
+                        {
+                            var parts = lines[i].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                            var port = parts[1].Split(':');
+                            Data.Rows.Add(
+                                port[port.Length - 1],
+                                parts[0],
+                                parts[1],
+                                parts[2],
+                                parts.Length == 5 ? parts[3] : "",
+                                TasksPIDMap != null && TasksPIDMap.TryGetValue(parts[parts.Length - 1].Trim(), out var task) ? task : "");
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -92,7 +97,7 @@ namespace Lib.Quadatec.Desktop.FindMyPort
         public void FilterData(string filter)
         {
             // The four text columns are concatenated so one LIKE pattern matches any of them.
-            Data.DefaultView.RowFilter =
+            lock (Data) Data.DefaultView.RowFilter =
             "[Port Num] + [Address (Local)] + [Address (Foreign)] + [App/Service] LIKE '%" + EscapeLikeValue(filter) + "%'";
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -49,6 +50,33 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             Assert.Equal("TCP", row["Porto"]);
             Assert.Equal("127.0.0.1:" + port, row["Address (Local)"]);
             Assert.Equal(mapped ? File.ReadAllText("/proc/self/comm").Trim() : "", row["App/Service"]);
+        }
+
+        [Fact]
+        public async Task ARefreshThatOverlapsAnotherLeavesEachRowOnce()
+        {
+            Stubs.Start();
+            var reporter = new PortsReporter { TasksPIDMap = await new TaskListExtractor().GetCurrentTasksAsync() };
+            var errors = new List<string>();
+            var refreshed = new CountdownEvent(2);
+            reporter.PortReportingErrorOccured += (s, e) => errors.Add(e.Error);
+            reporter.PortsDataRefreshed += (s, e) => refreshed.Signal();
+            // At the first row of the first refresh a second one starts, and is given time to fill the table.
+            DataRowChangeEventHandler overlap = null;
+            overlap = (s, e) =>
+            {
+                reporter.Data.RowChanged -= overlap;
+                reporter.RefreshPorts();
+                SpinWait.SpinUntil(() => refreshed.CurrentCount < 2, TimeSpan.FromSeconds(2));
+            };
+            reporter.Data.RowChanged += overlap;
+
+            reporter.RefreshPorts();
+
+            Assert.True(refreshed.Wait(TimeSpan.FromSeconds(20)));
+            Assert.Empty(errors);
+            var rows = reporter.Data.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)).ToList();
+            Assert.Equal(rows.Distinct(), rows);
         }
 
         [Fact]
