@@ -55,6 +55,7 @@ namespace Lib.Quadatec.Desktop.FindMyPort
                     // Each double space becomes ';' and runs collapse below, so netstat's padded
                     // columns split into fields while single spaces inside a value survive.
                     var output = p.StandardOutput.ReadToEnd().Replace("  ", ";").Trim();
+                    p.Dispose();
 
                     while (output.Contains(";;")) output = output.Replace(";;", ";");
 

@@ -30,6 +30,7 @@ namespace Lib.Quadatec.Desktop.FindMyPort
                     p.Start();
 
                     var output = p.StandardOutput.ReadToEnd().Replace("\"", "").Trim();
+                    p.Dispose();
 
                     var lines = output.Split('\n');
 
