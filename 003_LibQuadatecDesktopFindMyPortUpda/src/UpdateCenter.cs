@@ -32,7 +32,7 @@ namespace Lib.Quadatec.Desktop.FindMyPort.Updater
             {
                 try
                 {
-                    var jsonValue = await client.GetAsync("http://repository.example/versions.json");
+                    var jsonValue = await client.GetAsync("https://repository.example/versions.json");
 
                     var itemContent = await jsonValue.Content.ReadAsStringAsync();
 

@@ -30,9 +30,12 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             folder = Path.Combine(dir, "stubs");
             Environment.SetEnvironmentVariable("PATH", folder + ":" + Environment.GetEnvironmentVariable("PATH"));
             serverPort = FreePort();
+            // This process trusts the server's certificate, made in a folder of its own, as the start command does.
+            var trust = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", trust);
             // The server stops when this process goes, however it ends: its input pipe closes then.
             // The field holds the pipe open until that time.
-            server = Process.Start(new ProcessStartInfo("sh", "-c \"python3 \\\"$0\\\" $1 & read x; kill $!\" \"" + Path.Combine(folder, "update-server") + "\" " + serverPort)
+            server = Process.Start(new ProcessStartInfo("sh", "-c \"python3 \\\"$0\\\" $1 $2 & read x; kill $!\" \"" + Path.Combine(folder, "update-server") + "\" " + serverPort + " " + trust)
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true
@@ -45,9 +48,9 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
         public static void Proxy(bool answering)
         {
             Start();
-            // Mono's HttpClient reads http_proxy for each new client; WebClient keeps the default proxy it read once.
+            // Mono's HttpClient reads https_proxy for each new client; WebClient keeps the default proxy it read once.
             var proxy = "http://127.0.0.1:" + (answering ? serverPort : FreePort());
-            Environment.SetEnvironmentVariable("http_proxy", proxy);
+            Environment.SetEnvironmentVariable("https_proxy", proxy);
             WebRequest.DefaultWebProxy = new WebProxy(proxy);
         }
 

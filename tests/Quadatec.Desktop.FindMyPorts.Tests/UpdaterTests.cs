@@ -11,7 +11,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
     public class UpdaterTests
     {
         [Fact]
-        public void CheckReportsTheServersNewReleaseAndLink()
+        public void CheckReportsTheServersNewReleaseAndLinkOverHttps()
         {
             Stubs.Proxy(true);
             var updater = new UpdateCenter("FindMyPorts") { CurrentVersion = "1.0" };
@@ -24,7 +24,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             Assert.True(done.Wait(TimeSpan.FromSeconds(20)));
             Assert.True(checkedArgs.NewRelease);
             Assert.Equal("1.1", updater.NewRelease);
-            Assert.Equal("http://repository.example/FindMyPorts.msi", updater.AppLink);
+            Assert.Equal("https://repository.example/FindMyPorts.msi", updater.AppLink);
         }
 
         [Fact]
@@ -62,7 +62,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
                 FileDownloadCompleted = (s, e) => { completed = e; done.Set(); }
             };
 
-            downloader.DownloadTheApp("http://repository.example/FindMyPorts.msi", path);
+            downloader.DownloadTheApp("https://repository.example/FindMyPorts.msi", path);
 
             Assert.True(done.Wait(TimeSpan.FromSeconds(20)));
             Assert.Null(completed.Error);
