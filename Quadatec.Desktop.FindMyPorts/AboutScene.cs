@@ -11,19 +11,19 @@ namespace Quadatec.Desktop.FindMyPorts
         private readonly Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter updater;
 
         private System.ComponentModel.IContainer components = null;
-        private Label lblCrntVrsion;
-        private Label label3;
-        private PictureBox picFsbk;
+        private Label lblCurrentVersion;
+        private Label lblDownloadPrompt;
+        private PictureBox picFacebook;
         private PictureBox picMail;
-        private ProgressBar prgrsBr;
-        private Label lblDwnldStts;
-        public Label lblNuReles;
-        public PictureBox picDwnldWnds;
-        public Button btnChckUpdt;
+        private ProgressBar prgDownload;
+        private Label lblDownloadStatus;
+        public Label lblNewRelease;
+        public PictureBox picDownload;
+        public Button btnCheckUpdates;
         public PictureBox picLoading;
         private FolderBrowserDialog locationChooser;
-        private PictureBox pictureBox1;
-        private Label label5;
+        private PictureBox picIcon;
+        private Label lblCredits;
         private string appPath;
 
         public AboutScene(Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter updater)
@@ -35,21 +35,21 @@ namespace Quadatec.Desktop.FindMyPorts
                 FileDownloadCompleted = new System.ComponentModel.AsyncCompletedEventHandler(this.DownloadCompleted),
                 FileDownloadProgressChanged = new System.Net.DownloadProgressChangedEventHandler(this.DownloadProgressChanged)
             };
-            lblCrntVrsion.Text = "Version: 1.0";
+            lblCurrentVersion.Text = "Version: 1.0";
         }
 
         private void DownloadCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
-            lblDwnldStts.Text = "";
-            prgrsBr.Visible = false;
-            picDwnldWnds.Enabled = true;
+            lblDownloadStatus.Text = "";
+            prgDownload.Visible = false;
+            picDownload.Enabled = true;
             if (e.Error != null)
             {
                 MessageBox.Show(e.Error.Message, "Error downloading the application", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
             }
             MessageBox.Show("Application downloaded successfully", "Done", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-            if (!string.IsNullOrEmpty(lblNuReles.Text))
+            if (!string.IsNullOrEmpty(lblNewRelease.Text))
             {
                 MessageBox.Show("Application will close now to start updating", "Update", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 Process.Start(appPath);
@@ -61,8 +61,8 @@ namespace Quadatec.Desktop.FindMyPorts
 
         private void DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
         {
-            lblDwnldStts.Text = (e.BytesReceived / 1024D).ToString("0.00 KB / ") + (e.TotalBytesToReceive / 1024D).ToString("0.00 KB");
-            prgrsBr.Value = e.ProgressPercentage;
+            lblDownloadStatus.Text = (e.BytesReceived / 1024D).ToString("0.00 KB / ") + (e.TotalBytesToReceive / 1024D).ToString("0.00 KB");
+            prgDownload.Value = e.ProgressPercentage;
         }
 
         public void StartDownload()
@@ -74,15 +74,15 @@ namespace Quadatec.Desktop.FindMyPorts
             }
             if (locationChooser.ShowDialog(this) != DialogResult.OK)
                 return;
-            lblDwnldStts.Text = "Preparing for download";
-            picDwnldWnds.Enabled = false;
-            prgrsBr.Visible = true;
-            prgrsBr.Value = 0;
+            lblDownloadStatus.Text = "Preparing for download";
+            picDownload.Enabled = false;
+            prgDownload.Visible = true;
+            prgDownload.Value = 0;
             appPath = Path.Combine(locationChooser.SelectedPath, "Find My Ports.msi");
             downloader.DownloadTheApp(updater.AppLink, appPath);
         }
 
-        private void BtnChckUpdt_Click(object sender, EventArgs e)
+        private void BtnCheckUpdates_Click(object sender, EventArgs e)
         {
             ModifyTheScene(true);
             updater.CheckUpdate(false, null);
@@ -90,17 +90,17 @@ namespace Quadatec.Desktop.FindMyPorts
 
         public void ModifyTheScene(bool updating)
         {
-            btnChckUpdt.Text = updating ? "Checking for updates..." : "Check for updates";
-            btnChckUpdt.Enabled = !updating;
+            btnCheckUpdates.Text = updating ? "Checking for updates..." : "Check for updates";
+            btnCheckUpdates.Enabled = !updating;
             picLoading.Visible = updating;
         }
 
-        private void PicDwnldWnds_Click(object sender, EventArgs e)
+        private void PicDownload_Click(object sender, EventArgs e)
         {
             StartDownload();
         }
 
-        private void PicFsbk_Click(object sender, EventArgs e)
+        private void PicFacebook_Click(object sender, EventArgs e)
         {
             try
             {
@@ -136,93 +136,93 @@ namespace Quadatec.Desktop.FindMyPorts
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AboutScene));
-            this.lblCrntVrsion = new System.Windows.Forms.Label();
-            this.lblNuReles = new System.Windows.Forms.Label();
-            this.label3 = new System.Windows.Forms.Label();
-            this.prgrsBr = new System.Windows.Forms.ProgressBar();
-            this.lblDwnldStts = new System.Windows.Forms.Label();
-            this.btnChckUpdt = new System.Windows.Forms.Button();
+            this.lblCurrentVersion = new System.Windows.Forms.Label();
+            this.lblNewRelease = new System.Windows.Forms.Label();
+            this.lblDownloadPrompt = new System.Windows.Forms.Label();
+            this.prgDownload = new System.Windows.Forms.ProgressBar();
+            this.lblDownloadStatus = new System.Windows.Forms.Label();
+            this.btnCheckUpdates = new System.Windows.Forms.Button();
             this.locationChooser = new System.Windows.Forms.FolderBrowserDialog();
-            this.pictureBox1 = new System.Windows.Forms.PictureBox();
+            this.picIcon = new System.Windows.Forms.PictureBox();
             this.picLoading = new System.Windows.Forms.PictureBox();
             this.picMail = new System.Windows.Forms.PictureBox();
-            this.picFsbk = new System.Windows.Forms.PictureBox();
-            this.picDwnldWnds = new System.Windows.Forms.PictureBox();
-            this.label5 = new System.Windows.Forms.Label();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+            this.picFacebook = new System.Windows.Forms.PictureBox();
+            this.picDownload = new System.Windows.Forms.PictureBox();
+            this.lblCredits = new System.Windows.Forms.Label();
+            ((System.ComponentModel.ISupportInitialize)(this.picIcon)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.picLoading)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.picMail)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.picFsbk)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.picDwnldWnds)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picFacebook)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picDownload)).BeginInit();
             this.SuspendLayout();
             // 
-            // lblCrntVrsion
+            // lblCurrentVersion
             // 
-            this.lblCrntVrsion.Location = new System.Drawing.Point(7, 49);
-            this.lblCrntVrsion.Margin = new System.Windows.Forms.Padding(1, 0, 1, 0);
-            this.lblCrntVrsion.Name = "lblCrntVrsion";
-            this.lblCrntVrsion.Size = new System.Drawing.Size(222, 14);
-            this.lblCrntVrsion.TabIndex = 0;
-            this.lblCrntVrsion.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblCurrentVersion.Location = new System.Drawing.Point(7, 49);
+            this.lblCurrentVersion.Margin = new System.Windows.Forms.Padding(1, 0, 1, 0);
+            this.lblCurrentVersion.Name = "lblCurrentVersion";
+            this.lblCurrentVersion.Size = new System.Drawing.Size(222, 14);
+            this.lblCurrentVersion.TabIndex = 0;
+            this.lblCurrentVersion.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
-            // lblNuReles
+            // lblNewRelease
             // 
-            this.lblNuReles.ForeColor = System.Drawing.Color.Brown;
-            this.lblNuReles.Location = new System.Drawing.Point(7, 67);
-            this.lblNuReles.Margin = new System.Windows.Forms.Padding(1, 0, 1, 0);
-            this.lblNuReles.Name = "lblNuReles";
-            this.lblNuReles.Size = new System.Drawing.Size(222, 14);
-            this.lblNuReles.TabIndex = 1;
-            this.lblNuReles.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblNewRelease.ForeColor = System.Drawing.Color.Brown;
+            this.lblNewRelease.Location = new System.Drawing.Point(7, 67);
+            this.lblNewRelease.Margin = new System.Windows.Forms.Padding(1, 0, 1, 0);
+            this.lblNewRelease.Name = "lblNewRelease";
+            this.lblNewRelease.Size = new System.Drawing.Size(222, 14);
+            this.lblNewRelease.TabIndex = 1;
+            this.lblNewRelease.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
-            // label3
+            // lblDownloadPrompt
             // 
-            this.label3.Location = new System.Drawing.Point(7, 85);
-            this.label3.Margin = new System.Windows.Forms.Padding(1, 0, 1, 0);
-            this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(222, 14);
-            this.label3.TabIndex = 2;
-            this.label3.Text = "Download Or Update The Application Now:";
-            this.label3.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblDownloadPrompt.Location = new System.Drawing.Point(7, 85);
+            this.lblDownloadPrompt.Margin = new System.Windows.Forms.Padding(1, 0, 1, 0);
+            this.lblDownloadPrompt.Name = "lblDownloadPrompt";
+            this.lblDownloadPrompt.Size = new System.Drawing.Size(222, 14);
+            this.lblDownloadPrompt.TabIndex = 2;
+            this.lblDownloadPrompt.Text = "Download Or Update The Application Now:";
+            this.lblDownloadPrompt.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
-            // prgrsBr
+            // prgDownload
             // 
-            this.prgrsBr.Location = new System.Drawing.Point(6, 271);
-            this.prgrsBr.Margin = new System.Windows.Forms.Padding(1);
-            this.prgrsBr.Name = "prgrsBr";
-            this.prgrsBr.Size = new System.Drawing.Size(222, 12);
-            this.prgrsBr.TabIndex = 6;
-            this.prgrsBr.Visible = false;
+            this.prgDownload.Location = new System.Drawing.Point(6, 271);
+            this.prgDownload.Margin = new System.Windows.Forms.Padding(1);
+            this.prgDownload.Name = "prgDownload";
+            this.prgDownload.Size = new System.Drawing.Size(222, 12);
+            this.prgDownload.TabIndex = 6;
+            this.prgDownload.Visible = false;
             // 
-            // lblDwnldStts
+            // lblDownloadStatus
             // 
-            this.lblDwnldStts.Location = new System.Drawing.Point(6, 256);
-            this.lblDwnldStts.Margin = new System.Windows.Forms.Padding(1, 0, 1, 0);
-            this.lblDwnldStts.Name = "lblDwnldStts";
-            this.lblDwnldStts.Size = new System.Drawing.Size(222, 14);
-            this.lblDwnldStts.TabIndex = 7;
-            this.lblDwnldStts.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblDownloadStatus.Location = new System.Drawing.Point(6, 256);
+            this.lblDownloadStatus.Margin = new System.Windows.Forms.Padding(1, 0, 1, 0);
+            this.lblDownloadStatus.Name = "lblDownloadStatus";
+            this.lblDownloadStatus.Size = new System.Drawing.Size(222, 14);
+            this.lblDownloadStatus.TabIndex = 7;
+            this.lblDownloadStatus.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
-            // btnChckUpdt
+            // btnCheckUpdates
             // 
-            this.btnChckUpdt.Location = new System.Drawing.Point(111, 287);
-            this.btnChckUpdt.Margin = new System.Windows.Forms.Padding(1);
-            this.btnChckUpdt.Name = "btnChckUpdt";
-            this.btnChckUpdt.Size = new System.Drawing.Size(117, 20);
-            this.btnChckUpdt.TabIndex = 9;
-            this.btnChckUpdt.Text = "Check for updates now";
-            this.btnChckUpdt.UseVisualStyleBackColor = true;
-            this.btnChckUpdt.Click += new System.EventHandler(this.BtnChckUpdt_Click);
+            this.btnCheckUpdates.Location = new System.Drawing.Point(111, 287);
+            this.btnCheckUpdates.Margin = new System.Windows.Forms.Padding(1);
+            this.btnCheckUpdates.Name = "btnCheckUpdates";
+            this.btnCheckUpdates.Size = new System.Drawing.Size(117, 20);
+            this.btnCheckUpdates.TabIndex = 9;
+            this.btnCheckUpdates.Text = "Check for updates now";
+            this.btnCheckUpdates.UseVisualStyleBackColor = true;
+            this.btnCheckUpdates.Click += new System.EventHandler(this.BtnCheckUpdates_Click);
             // 
-            // pictureBox1
+            // picIcon
             // 
-            this.pictureBox1.Image = global::Quadatec.Desktop.FindMyPorts.Properties.Resources.icon;
-            this.pictureBox1.Location = new System.Drawing.Point(98, 6);
-            this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new System.Drawing.Size(38, 36);
-            this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.pictureBox1.TabIndex = 11;
-            this.pictureBox1.TabStop = false;
+            this.picIcon.Image = global::Quadatec.Desktop.FindMyPorts.Properties.Resources.icon;
+            this.picIcon.Location = new System.Drawing.Point(98, 6);
+            this.picIcon.Name = "picIcon";
+            this.picIcon.Size = new System.Drawing.Size(38, 36);
+            this.picIcon.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.picIcon.TabIndex = 11;
+            this.picIcon.TabStop = false;
             // 
             // picLoading
             // 
@@ -249,71 +249,71 @@ namespace Quadatec.Desktop.FindMyPorts
             this.picMail.TabStop = false;
             this.picMail.Click += new System.EventHandler(this.PicMail_Click);
             // 
-            // picFsbk
+            // picFacebook
             // 
-            this.picFsbk.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.picFsbk.Image = global::Quadatec.Desktop.FindMyPorts.Properties.Resources.facebook;
-            this.picFsbk.Location = new System.Drawing.Point(51, 157);
-            this.picFsbk.Margin = new System.Windows.Forms.Padding(1);
-            this.picFsbk.Name = "picFsbk";
-            this.picFsbk.Size = new System.Drawing.Size(133, 40);
-            this.picFsbk.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.picFsbk.TabIndex = 4;
-            this.picFsbk.TabStop = false;
-            this.picFsbk.Click += new System.EventHandler(this.PicFsbk_Click);
+            this.picFacebook.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.picFacebook.Image = global::Quadatec.Desktop.FindMyPorts.Properties.Resources.facebook;
+            this.picFacebook.Location = new System.Drawing.Point(51, 157);
+            this.picFacebook.Margin = new System.Windows.Forms.Padding(1);
+            this.picFacebook.Name = "picFacebook";
+            this.picFacebook.Size = new System.Drawing.Size(133, 40);
+            this.picFacebook.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.picFacebook.TabIndex = 4;
+            this.picFacebook.TabStop = false;
+            this.picFacebook.Click += new System.EventHandler(this.PicFacebook_Click);
             // 
-            // picDwnldWnds
+            // picDownload
             // 
-            this.picDwnldWnds.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.picDwnldWnds.Image = global::Quadatec.Desktop.FindMyPorts.Properties.Resources.getonwindows;
-            this.picDwnldWnds.Location = new System.Drawing.Point(51, 108);
-            this.picDwnldWnds.Margin = new System.Windows.Forms.Padding(1);
-            this.picDwnldWnds.Name = "picDwnldWnds";
-            this.picDwnldWnds.Size = new System.Drawing.Size(133, 40);
-            this.picDwnldWnds.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.picDwnldWnds.TabIndex = 3;
-            this.picDwnldWnds.TabStop = false;
-            this.picDwnldWnds.Click += new System.EventHandler(this.PicDwnldWnds_Click);
+            this.picDownload.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.picDownload.Image = global::Quadatec.Desktop.FindMyPorts.Properties.Resources.getonwindows;
+            this.picDownload.Location = new System.Drawing.Point(51, 108);
+            this.picDownload.Margin = new System.Windows.Forms.Padding(1);
+            this.picDownload.Name = "picDownload";
+            this.picDownload.Size = new System.Drawing.Size(133, 40);
+            this.picDownload.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.picDownload.TabIndex = 3;
+            this.picDownload.TabStop = false;
+            this.picDownload.Click += new System.EventHandler(this.PicDownload_Click);
             // 
-            // label5
+            // lblCredits
             // 
-            this.label5.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
-            this.label5.AutoSize = true;
-            this.label5.Font = new System.Drawing.Font("Microsoft Sans Serif", 6.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label5.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(64)))), ((int)(((byte)(64)))), ((int)(((byte)(64)))));
-            this.label5.Location = new System.Drawing.Point(67, 311);
-            this.label5.Margin = new System.Windows.Forms.Padding(1, 0, 1, 0);
-            this.label5.Name = "label5";
-            this.label5.Size = new System.Drawing.Size(100, 12);
-            this.label5.TabIndex = 12;
-            this.label5.Text = "Made with ❤ by Jordan";
+            this.lblCredits.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
+            this.lblCredits.AutoSize = true;
+            this.lblCredits.Font = new System.Drawing.Font("Microsoft Sans Serif", 6.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblCredits.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(64)))), ((int)(((byte)(64)))), ((int)(((byte)(64)))));
+            this.lblCredits.Location = new System.Drawing.Point(67, 311);
+            this.lblCredits.Margin = new System.Windows.Forms.Padding(1, 0, 1, 0);
+            this.lblCredits.Name = "lblCredits";
+            this.lblCredits.Size = new System.Drawing.Size(100, 12);
+            this.lblCredits.TabIndex = 12;
+            this.lblCredits.Text = "Made with ❤ by Jordan";
             // 
             // AboutScene
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(235, 324);
-            this.Controls.Add(this.label5);
-            this.Controls.Add(this.pictureBox1);
+            this.Controls.Add(this.lblCredits);
+            this.Controls.Add(this.picIcon);
             this.Controls.Add(this.picLoading);
-            this.Controls.Add(this.btnChckUpdt);
-            this.Controls.Add(this.lblDwnldStts);
-            this.Controls.Add(this.prgrsBr);
+            this.Controls.Add(this.btnCheckUpdates);
+            this.Controls.Add(this.lblDownloadStatus);
+            this.Controls.Add(this.prgDownload);
             this.Controls.Add(this.picMail);
-            this.Controls.Add(this.picFsbk);
-            this.Controls.Add(this.picDwnldWnds);
-            this.Controls.Add(this.label3);
-            this.Controls.Add(this.lblNuReles);
-            this.Controls.Add(this.lblCrntVrsion);
+            this.Controls.Add(this.picFacebook);
+            this.Controls.Add(this.picDownload);
+            this.Controls.Add(this.lblDownloadPrompt);
+            this.Controls.Add(this.lblNewRelease);
+            this.Controls.Add(this.lblCurrentVersion);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "AboutScene";
             this.Text = "About Find My Ports";
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picIcon)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.picLoading)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.picMail)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.picFsbk)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.picDwnldWnds)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picFacebook)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.picDownload)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
 

@@ -11,9 +11,9 @@ namespace Quadatec.Desktop.FindMyPorts
         private readonly AboutScene about;
 
         private System.ComponentModel.IContainer components = null;
-        private DataGridView grdPrts;
-        private TextBox txtFltr;
-        private Button btnRfrsh;
+        private DataGridView grdPorts;
+        private TextBox txtFilter;
+        private Button btnRefresh;
         private Button btnAbout;
 
         public MainScene()
@@ -33,10 +33,10 @@ namespace Quadatec.Desktop.FindMyPorts
 
         private async void RefreshPorts()
         {
-            btnRfrsh.Enabled = txtFltr.Enabled = false;
+            btnRefresh.Enabled = txtFilter.Enabled = false;
             reporter.TasksPIDMap = await extractor.GetCurrentTasksAsync();
             // The reporter refills its table on a worker thread: the grid lets go of it until the refresh is done.
-            grdPrts.DataSource = null;
+            grdPorts.DataSource = null;
             reporter.RefreshPorts();
         }
 
@@ -44,8 +44,8 @@ namespace Quadatec.Desktop.FindMyPorts
         {
             Invoke(new Action(() =>
             {
-                grdPrts.DataSource = reporter.Data.DefaultView;
-                btnRfrsh.Enabled = txtFltr.Enabled = true;
+                grdPorts.DataSource = reporter.Data.DefaultView;
+                btnRefresh.Enabled = txtFilter.Enabled = true;
             }));
         }
 
@@ -57,7 +57,7 @@ namespace Quadatec.Desktop.FindMyPorts
         private void UpdateCheckedSuccessfull(Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter sender, Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCheckedEventArgs args)
         {
             about.ModifyTheScene(false);
-            about.lblNuReles.Text = args.NewRelease ? "New release: " + sender.NewRelease : "";
+            about.lblNewRelease.Text = args.NewRelease ? "New release: " + sender.NewRelease : "";
             if (args.NewRelease && args.StartUpdatePermisiion &&
                 MessageBox.Show("Version " + sender.NewRelease + " is available. Download it now?", "Update", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
@@ -78,7 +78,7 @@ namespace Quadatec.Desktop.FindMyPorts
             updater.CheckUpdate(true);
         }
 
-        private void BtnRfrsh_Click(object sender, EventArgs e)
+        private void BtnRefresh_Click(object sender, EventArgs e)
         {
             RefreshPorts();
         }
@@ -88,9 +88,9 @@ namespace Quadatec.Desktop.FindMyPorts
             about.Show();
         }
 
-        private void TxtFltr_TextChanged(object sender, EventArgs e)
+        private void TxtFilter_TextChanged(object sender, EventArgs e)
         {
-            reporter.FilterData(txtFltr.Text);
+            reporter.FilterData(txtFilter.Text);
         }
 
         private void About_FormClosing(object sender, FormClosingEventArgs e)
@@ -112,44 +112,44 @@ namespace Quadatec.Desktop.FindMyPorts
 
         private void InitializeComponent()
         {
-            this.grdPrts = new System.Windows.Forms.DataGridView();
-            this.txtFltr = new System.Windows.Forms.TextBox();
-            this.btnRfrsh = new System.Windows.Forms.Button();
+            this.grdPorts = new System.Windows.Forms.DataGridView();
+            this.txtFilter = new System.Windows.Forms.TextBox();
+            this.btnRefresh = new System.Windows.Forms.Button();
             this.btnAbout = new System.Windows.Forms.Button();
-            ((System.ComponentModel.ISupportInitialize)(this.grdPrts)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.grdPorts)).BeginInit();
             this.SuspendLayout();
             // 
-            // grdPrts
+            // grdPorts
             // 
-            this.grdPrts.AllowUserToAddRows = false;
-            this.grdPrts.AllowUserToDeleteRows = false;
-            this.grdPrts.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
-            this.grdPrts.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
-            this.grdPrts.Location = new System.Drawing.Point(7, 34);
-            this.grdPrts.Name = "grdPrts";
-            this.grdPrts.ReadOnly = true;
-            this.grdPrts.Size = new System.Drawing.Size(686, 403);
-            this.grdPrts.TabIndex = 3;
+            this.grdPorts.AllowUserToAddRows = false;
+            this.grdPorts.AllowUserToDeleteRows = false;
+            this.grdPorts.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+            this.grdPorts.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
+            this.grdPorts.Location = new System.Drawing.Point(7, 34);
+            this.grdPorts.Name = "grdPorts";
+            this.grdPorts.ReadOnly = true;
+            this.grdPorts.Size = new System.Drawing.Size(686, 403);
+            this.grdPorts.TabIndex = 3;
             // 
-            // txtFltr
+            // txtFilter
             // 
-            this.txtFltr.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
-            this.txtFltr.Location = new System.Drawing.Point(7, 7);
-            this.txtFltr.Name = "txtFltr";
-            this.txtFltr.Size = new System.Drawing.Size(524, 20);
-            this.txtFltr.TabIndex = 0;
-            this.txtFltr.TextChanged += new System.EventHandler(this.TxtFltr_TextChanged);
+            this.txtFilter.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+            this.txtFilter.Location = new System.Drawing.Point(7, 7);
+            this.txtFilter.Name = "txtFilter";
+            this.txtFilter.Size = new System.Drawing.Size(524, 20);
+            this.txtFilter.TabIndex = 0;
+            this.txtFilter.TextChanged += new System.EventHandler(this.TxtFilter_TextChanged);
             // 
-            // btnRfrsh
+            // btnRefresh
             // 
-            this.btnRfrsh.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.btnRfrsh.Location = new System.Drawing.Point(537, 6);
-            this.btnRfrsh.Name = "btnRfrsh";
-            this.btnRfrsh.Size = new System.Drawing.Size(75, 22);
-            this.btnRfrsh.TabIndex = 1;
-            this.btnRfrsh.Text = "Refresh";
-            this.btnRfrsh.UseVisualStyleBackColor = true;
-            this.btnRfrsh.Click += new System.EventHandler(this.BtnRfrsh_Click);
+            this.btnRefresh.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnRefresh.Location = new System.Drawing.Point(537, 6);
+            this.btnRefresh.Name = "btnRefresh";
+            this.btnRefresh.Size = new System.Drawing.Size(75, 22);
+            this.btnRefresh.TabIndex = 1;
+            this.btnRefresh.Text = "Refresh";
+            this.btnRefresh.UseVisualStyleBackColor = true;
+            this.btnRefresh.Click += new System.EventHandler(this.BtnRefresh_Click);
             // 
             // btnAbout
             // 
@@ -167,14 +167,14 @@ namespace Quadatec.Desktop.FindMyPorts
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(700, 444);
-            this.Controls.Add(this.grdPrts);
+            this.Controls.Add(this.grdPorts);
             this.Controls.Add(this.btnAbout);
-            this.Controls.Add(this.btnRfrsh);
-            this.Controls.Add(this.txtFltr);
+            this.Controls.Add(this.btnRefresh);
+            this.Controls.Add(this.txtFilter);
             this.Name = "MainScene";
             this.Text = "Find My Ports";
             this.Load += new System.EventHandler(this.MainScene_Load);
-            ((System.ComponentModel.ISupportInitialize)(this.grdPrts)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.grdPorts)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
 

@@ -24,7 +24,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             listener.Start();
             port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
             scene = new MainScene();
-            grid = (DataGridView)scene.Controls["grdPrts"];
+            grid = (DataGridView)scene.Controls["grdPorts"];
             scene.Show();
             Assert.True(Until(() => grid.Rows.Count > 0));
         }
@@ -46,7 +46,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
         {
             var all = grid.Rows.Count;
 
-            scene.Controls["txtFltr"].Text = port;
+            scene.Controls["txtFilter"].Text = port;
 
             Assert.True(Until(() => grid.Rows.Count < all));
             Assert.All(Rows(), r => Assert.Contains(port, string.Concat(r.Cells["Port Num"].Value, r.Cells["Address (Local)"].Value,
