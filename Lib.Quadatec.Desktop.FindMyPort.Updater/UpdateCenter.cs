@@ -7,9 +7,9 @@ namespace Lib.Quadatec.Desktop.FindMyPort.Updater
 {
     public class UpdateCenter
     {
-        public event UpdateCheckEventHandler UpdateCheckedSuccessfull; //When The Check Finnished Without Problem
+        public event UpdateCheckEventHandler UpdateCheckedSuccessful; //When The Check Finished Without Problem
 
-        public event UpdateCheckEventHandler UpdateCheckedFailed; //When The Check Fails Uintentionlly
+        public event UpdateCheckEventHandler UpdateCheckedFailed; //When The Check Fails Unintentionally
 
         public string CurrentVersion { get; set; }
 
@@ -42,7 +42,7 @@ namespace Lib.Quadatec.Desktop.FindMyPort.Updater
 
                     AppLink = myobj.SelectToken(JsonApplicationName + ".link").ToString();
 
-                    OnUpdateCheckedSuccessfull(CurrentVersion != NewRelease, customFinishAction);
+                    OnUpdateCheckedSuccessful(CurrentVersion != NewRelease, customFinishAction);
                 }
                 catch (Exception ex)
                 {
@@ -56,9 +56,9 @@ namespace Lib.Quadatec.Desktop.FindMyPort.Updater
             UpdateCheckedFailed?.Invoke(this, new UpdateCheckedEventArgs() { Error = error, NewRelease = false });
         }
 
-        private void OnUpdateCheckedSuccessfull(bool newRelease, Action customAction = null)
+        private void OnUpdateCheckedSuccessful(bool newRelease, Action customAction = null)
         {
-            UpdateCheckedSuccessfull?.Invoke(this, new UpdateCheckedEventArgs() { NewRelease = newRelease, StartUpdatePermisiion = customAction == null });
+            UpdateCheckedSuccessful?.Invoke(this, new UpdateCheckedEventArgs() { NewRelease = newRelease, StartUpdatePermission = customAction == null });
 
             if (customAction != null) customAction();
         }

@@ -6,7 +6,7 @@ namespace Lib.Quadatec.Desktop.FindMyPort.Updater
     {
         public bool NewRelease { get; set; }
 
-        public bool StartUpdatePermisiion { get; set; }
+        public bool StartUpdatePermission { get; set; }
 
         public string Error { get; set; }
     }

@@ -138,12 +138,12 @@ namespace Lib.Quadatec.Desktop.FindMyPort
 
         #region Events
 
-        public event PortReportingErrorEventHandler PortReportingErrorOccured;
+        public event PortReportingErrorEventHandler PortReportingErrorOccurred;
         public event PortsDataRefreshEventHandler PortsDataRefreshed;
 
         private void OnPortReportingError(string error)
         {
-            PortReportingErrorOccured?.Invoke(this, new PortReportingErrorEventArgs
+            PortReportingErrorOccurred?.Invoke(this, new PortReportingErrorEventArgs
             {
                 Error = error
             });

@@ -50,11 +50,11 @@ namespace Lib.Quadatec.Desktop.FindMyPort
         }
         #region Events
 
-        public event TaskListExtractorErrorEventHandler TaskListExtractorErrorOccured;
+        public event TaskListExtractorErrorEventHandler TaskListExtractorErrorOccurred;
 
         private void OnTaskListExtractorError(string error)
         {
-            TaskListExtractorErrorOccured?.Invoke(this, new TaskListExtractorEventArgs
+            TaskListExtractorErrorOccurred?.Invoke(this, new TaskListExtractorEventArgs
             {
                 Error = error
             });

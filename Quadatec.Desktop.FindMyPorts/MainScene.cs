@@ -21,11 +21,11 @@ namespace Quadatec.Desktop.FindMyPorts
             InitializeComponent();
             this.reporter = new Lib.Quadatec.Desktop.FindMyPort.PortsReporter();
             this.reporter.PortsDataRefreshed += this.PortsDataRefreshed;
-            this.reporter.PortReportingErrorOccured += (s, e) => ShowError(e.Error);
+            this.reporter.PortReportingErrorOccurred += (s, e) => ShowError(e.Error);
             this.extractor = new Lib.Quadatec.Desktop.FindMyPort.TaskListExtractor();
-            this.extractor.TaskListExtractorErrorOccured += (s, e) => ShowError(e.Error);
+            this.extractor.TaskListExtractorErrorOccurred += (s, e) => ShowError(e.Error);
             this.updater = new Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter("FindMyPorts") { CurrentVersion = "1.0" };
-            this.updater.UpdateCheckedSuccessfull += this.UpdateCheckedSuccessfull;
+            this.updater.UpdateCheckedSuccessful += this.UpdateCheckedSuccessful;
             this.updater.UpdateCheckedFailed += this.UpdateCheckedFailed;
             this.about = new AboutScene(this.updater);
             this.about.FormClosing += this.About_FormClosing;
@@ -54,11 +54,11 @@ namespace Quadatec.Desktop.FindMyPorts
             Invoke(new Action(() => MessageBox.Show(error, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand)));
         }
 
-        private void UpdateCheckedSuccessfull(Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter sender, Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCheckedEventArgs args)
+        private void UpdateCheckedSuccessful(Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter sender, Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCheckedEventArgs args)
         {
             about.ModifyTheScene(false);
             about.lblNewRelease.Text = args.NewRelease ? "New release: " + sender.NewRelease : "";
-            if (args.NewRelease && args.StartUpdatePermisiion &&
+            if (args.NewRelease && args.StartUpdatePermission &&
                 MessageBox.Show("Version " + sender.NewRelease + " is available. Download it now?", "Update", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 about.Show();

@@ -38,7 +38,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             var reporter = new PortsReporter { TasksPIDMap = mapped ? await new TaskListExtractor().GetCurrentTasksAsync() : new Dictionary<string, string>() };
             var errors = new List<string>();
             var refreshed = new ManualResetEventSlim();
-            reporter.PortReportingErrorOccured += (s, e) => errors.Add(e.Error);
+            reporter.PortReportingErrorOccurred += (s, e) => errors.Add(e.Error);
             reporter.PortsDataRefreshed += (s, e) => refreshed.Set();
 
             reporter.RefreshPorts();
@@ -59,7 +59,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             var reporter = new PortsReporter { TasksPIDMap = await new TaskListExtractor().GetCurrentTasksAsync() };
             var errors = new List<string>();
             var refreshed = new CountdownEvent(2);
-            reporter.PortReportingErrorOccured += (s, e) => errors.Add(e.Error);
+            reporter.PortReportingErrorOccurred += (s, e) => errors.Add(e.Error);
             reporter.PortsDataRefreshed += (s, e) => refreshed.Signal();
             // At the first row of the first refresh a second one starts, and is given time to fill the table.
             DataRowChangeEventHandler overlap = null;
@@ -86,12 +86,12 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             var extractor = new TaskListExtractor();
             var events = new List<string>();
             var refreshed = new ManualResetEventSlim();
-            extractor.TaskListExtractorErrorOccured += (s, e) => events.Add("tasklist: " + e.Error);
+            extractor.TaskListExtractorErrorOccurred += (s, e) => events.Add("tasklist: " + e.Error);
             Environment.SetEnvironmentVariable("PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName);
             try
             {
                 var reporter = new PortsReporter { TasksPIDMap = await extractor.GetCurrentTasksAsync() };
-                reporter.PortReportingErrorOccured += (s, e) => events.Add("netstat: " + e.Error);
+                reporter.PortReportingErrorOccurred += (s, e) => events.Add("netstat: " + e.Error);
                 reporter.PortsDataRefreshed += (s, e) => { events.Add("refreshed"); refreshed.Set(); };
 
                 reporter.RefreshPorts();

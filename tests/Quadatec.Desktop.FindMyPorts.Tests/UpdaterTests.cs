@@ -17,7 +17,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             var updater = new UpdateCenter("FindMyPorts") { CurrentVersion = "1.0" };
             UpdateCheckedEventArgs checkedArgs = null;
             var done = new ManualResetEventSlim();
-            updater.UpdateCheckedSuccessfull += (s, a) => { checkedArgs = a; done.Set(); };
+            updater.UpdateCheckedSuccessful += (s, a) => { checkedArgs = a; done.Set(); };
 
             updater.CheckUpdate(false);
 
@@ -37,7 +37,7 @@ namespace Quadatec.Desktop.FindMyPorts.Tests
             var auto = new UpdateCenter("FindMyPorts") { CurrentVersion = "1.0" };
             asked.UpdateCheckedFailed += (s, a) => { failed.Add("asked: " + a.Error); done.Set(); };
             auto.UpdateCheckedFailed += (s, a) => failed.Add("auto");
-            auto.UpdateCheckedSuccessfull += (s, a) => failed.Add("auto succeeded");
+            auto.UpdateCheckedSuccessful += (s, a) => failed.Add("auto succeeded");
 
             auto.CheckUpdate(true);
             asked.CheckUpdate(false);
