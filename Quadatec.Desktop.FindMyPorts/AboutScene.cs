@@ -35,7 +35,7 @@ namespace Quadatec.Desktop.FindMyPorts
                 FileDownloadCompleted = new System.ComponentModel.AsyncCompletedEventHandler(this.DownloadCompleted),
                 FileDownloadProgressChanged = new System.Net.DownloadProgressChangedEventHandler(this.DownloadProgressChanged)
             };
-            lblCurrentVersion.Text = "Version: 1.0";
+            lblCurrentVersion.Text = "Version: " + updater.CurrentVersion;
         }
 
         private void DownloadCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
