@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 
 namespace Lib.Quadatec.Desktop.FindMyPort.Updater
 {
@@ -32,15 +31,15 @@ namespace Lib.Quadatec.Desktop.FindMyPort.Updater
             {
                 try
                 {
-                    var jsonValue = await client.GetAsync("https://repository.example/versions.json");
+                    var response = await client.GetAsync("https://repository.example/versions.json");
 
-                    var itemContent = await jsonValue.Content.ReadAsStringAsync();
+                    var itemContent = await response.Content.ReadAsStringAsync();
 
-                    JObject myobj = JObject.Parse(itemContent);
+                    JObject versions = JObject.Parse(itemContent);
 
-                    NewRelease = myobj.SelectToken(JsonApplicationName + ".version").ToString();
+                    NewRelease = versions.SelectToken(JsonApplicationName + ".version").ToString();
 
-                    AppLink = myobj.SelectToken(JsonApplicationName + ".link").ToString();
+                    AppLink = versions.SelectToken(JsonApplicationName + ".link").ToString();
 
                     OnUpdateCheckedSuccessful(CurrentVersion != NewRelease, customFinishAction);
                 }
