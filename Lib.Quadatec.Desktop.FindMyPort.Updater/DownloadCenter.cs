@@ -13,7 +13,7 @@ namespace Lib.Quadatec.Desktop.FindMyPort.Updater
         {
             using (WebClient client = new WebClient())
             {
-                client.DownloadFileCompleted += FileDownloadCompleted; //Start Extracting zip file
+                client.DownloadFileCompleted += FileDownloadCompleted; //Download finished
                 client.DownloadProgressChanged += FileDownloadProgressChanged; //Showing progress
                 client.DownloadFileAsync(new Uri(link), path); //Start download...
             }

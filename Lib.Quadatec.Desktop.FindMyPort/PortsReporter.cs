@@ -26,7 +26,7 @@ namespace Lib.Quadatec.Desktop.FindMyPort
 
         #endregion
 
-        #region EventHandlers
+        #region Methods
 
         /// <summary>
         /// async void: callers cannot await completion or catch exceptions; they rely on the two

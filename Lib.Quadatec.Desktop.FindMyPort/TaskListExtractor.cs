@@ -9,7 +9,7 @@ namespace Lib.Quadatec.Desktop.FindMyPort
     {
         public async Task<Dictionary<string, string>> GetCurrentTasksAsync()
         {
-            return await Task<Dictionary<string, string>>.Run(() =>
+            return await Task.Run(() =>
             {
                 var tasks = new Dictionary<string, string>();
 
