@@ -2,13 +2,14 @@ using System.Windows.Forms;
 using System.IO;
 using System;
 using System.Diagnostics;
+using Lib.Quadatec.Desktop.FindMyPort.Updater;
 
 namespace Quadatec.Desktop.FindMyPorts
 {
     public class AboutScene : Form
     {
-        private readonly Lib.Quadatec.Desktop.FindMyPort.Updater.DownloadCenter downloader;
-        private readonly Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter updater;
+        private readonly DownloadCenter downloader;
+        private readonly UpdateCenter updater;
 
         private System.ComponentModel.IContainer components = null;
         private Label lblCurrentVersion;
@@ -26,11 +27,11 @@ namespace Quadatec.Desktop.FindMyPorts
         private Label lblCredits;
         private string appPath;
 
-        public AboutScene(Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter updater)
+        public AboutScene(UpdateCenter updater)
         {
             InitializeComponent();
             this.updater = updater;
-            this.downloader = new Lib.Quadatec.Desktop.FindMyPort.Updater.DownloadCenter
+            this.downloader = new DownloadCenter
             {
                 FileDownloadCompleted = new System.ComponentModel.AsyncCompletedEventHandler(this.DownloadCompleted),
                 FileDownloadProgressChanged = new System.Net.DownloadProgressChangedEventHandler(this.DownloadProgressChanged)

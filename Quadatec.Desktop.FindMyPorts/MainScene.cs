@@ -1,13 +1,15 @@
 using System.Windows.Forms;
 using System;
+using Lib.Quadatec.Desktop.FindMyPort;
+using Lib.Quadatec.Desktop.FindMyPort.Updater;
 
 namespace Quadatec.Desktop.FindMyPorts
 {
     public class MainScene : Form
     {
-        private readonly Lib.Quadatec.Desktop.FindMyPort.PortsReporter reporter;
-        private readonly Lib.Quadatec.Desktop.FindMyPort.TaskListExtractor extractor;
-        private readonly Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter updater;
+        private readonly PortsReporter reporter;
+        private readonly TaskListExtractor extractor;
+        private readonly UpdateCenter updater;
         private readonly AboutScene about;
 
         private System.ComponentModel.IContainer components = null;
@@ -19,12 +21,12 @@ namespace Quadatec.Desktop.FindMyPorts
         public MainScene()
         {
             InitializeComponent();
-            this.reporter = new Lib.Quadatec.Desktop.FindMyPort.PortsReporter();
+            this.reporter = new PortsReporter();
             this.reporter.PortsDataRefreshed += this.PortsDataRefreshed;
             this.reporter.PortReportingErrorOccurred += (s, e) => ShowError(e.Error);
-            this.extractor = new Lib.Quadatec.Desktop.FindMyPort.TaskListExtractor();
+            this.extractor = new TaskListExtractor();
             this.extractor.TaskListExtractorErrorOccurred += (s, e) => ShowError(e.Error);
-            this.updater = new Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter("FindMyPorts") { CurrentVersion = "1.0" };
+            this.updater = new UpdateCenter("FindMyPorts") { CurrentVersion = "1.0" };
             this.updater.UpdateCheckedSuccessful += this.UpdateCheckedSuccessful;
             this.updater.UpdateCheckedFailed += this.UpdateCheckedFailed;
             this.about = new AboutScene(this.updater);
@@ -54,7 +56,7 @@ namespace Quadatec.Desktop.FindMyPorts
             Invoke(new Action(() => MessageBox.Show(error, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand)));
         }
 
-        private void UpdateCheckedSuccessful(Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter sender, Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCheckedEventArgs args)
+        private void UpdateCheckedSuccessful(UpdateCenter sender, UpdateCheckedEventArgs args)
         {
             about.ModifyTheScene(false);
             about.lblNewRelease.Text = args.NewRelease ? "New release: " + sender.NewRelease : "";
@@ -66,7 +68,7 @@ namespace Quadatec.Desktop.FindMyPorts
             }
         }
 
-        private void UpdateCheckedFailed(Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCenter sender, Lib.Quadatec.Desktop.FindMyPort.Updater.UpdateCheckedEventArgs args)
+        private void UpdateCheckedFailed(UpdateCenter sender, UpdateCheckedEventArgs args)
         {
             about.ModifyTheScene(false);
             MessageBox.Show(args.Error, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
